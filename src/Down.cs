@@ -10,7 +10,7 @@ namespace 软件更新
         private string _name;
         private string _version;
         private string _dir;
-        private string path = Path.GetDirectoryName(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName);
+        private string path = System.Windows.Forms.Application.StartupPath;
 
         public Down(string __name, string __version ,string __dir)
         {

@@ -31,7 +31,7 @@ namespace 软件更新
         {
             InitializeComponent();
             label1.Text = File.ReadAllText(Program.updatedPath);
-            path = Directory.GetParent(Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName)).FullName;
+            path = Directory.GetParent(Application.StartupPath).FullName;
             Console.Write("colse");
         }
 

@@ -12,8 +12,8 @@ namespace 软件更新
 {
     static class Program
     {
-        public static string updatePath = String.Format("{0}\\update\\update.txt", Path.GetDirectoryName(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName));
-        public static string updatedPath = String.Format("{0}\\update\\updated.txt", Path.GetDirectoryName(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName));
+        public static string updatePath = String.Format("{0}\\update\\update.txt", Application.StartupPath);
+        public static string updatedPath = String.Format("{0}\\update\\updated.txt", Application.StartupPath);
         private static CancellationTokenSource cts = new System.Threading.CancellationTokenSource();
 
         [STAThread]
