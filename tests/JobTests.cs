@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using Xunit;
@@ -7,8 +6,21 @@ using Xunit;
 
 namespace 软件更新.Tests
 {
+    // One test a job of ../shared/PROJECT.md, each through the built updater as the main program starts it.
     public class JobTests
     {
+        [Fact]
+        public void StartWithoutArgumentShowsTheMessageAndNoMore()
+        {
+            using (var install = new Install())
+            using (var updater = install.Start(""))
+            {
+                Install.WaitFor(() => Install.Xdotool("search --onlyvisible --name \"\"").Trim().Split('\n').Length > 1);
+                Assert.False(updater.HasExited);
+                updater.Kill();
+            }
+        }
+
         [Fact]
         public void BackgroundCheckDownloadsTheNewerRelease()
         {
@@ -25,6 +37,46 @@ namespace 软件更新.Tests
                 Assert.Equal(Install.Notes, install.Read("app/camera/update/updated.txt"));
                 Assert.Equal("readme 2.0", install.Read("app/camera/update/readme.txt"));
                 Assert.Equal("config 2.0", install.Read("app/camera/update/config.txt"));
+            }
+        }
+
+        [Fact]
+        public void WindowInstallsTheDownloadsThenStartsTheMainProgram()
+        {
+            using (var install = new Install())
+            {
+                install.Downloaded("\\data");
+                using (var updater = install.Start("1.0"))
+                {
+                    Install.Click(218, 395);
+                    Install.WaitFor(() => install.Read("app/camera/update/update.txt") == null);
+                    Assert.Equal("readme 2.0", install.Read("app/readme.txt"));
+                    Assert.Equal("config 2.0", install.Read("app/data/config.txt"));
+                    Assert.Null(install.Read("app/camera/update/updated.txt"));
+                    Assert.Null(install.Read("app/HHM.log"));
+
+                    Install.Click(218, 395);
+                    Assert.True(updater.WaitForExit(30000));
+                    Assert.StartsWith("started", install.Read("app/HHM.log"));
+                }
+            }
+        }
+
+        [Fact]
+        public void CancelStartsTheMainProgramAndInstallsNothing()
+        {
+            using (var install = new Install())
+            {
+                install.Downloaded("\\data");
+                using (var updater = install.Start("1.0"))
+                {
+                    Install.Click(83, 395);
+                    Assert.True(updater.WaitForExit(30000));
+                    Assert.StartsWith("started", install.Read("app/HHM.log"));
+                    Assert.Equal("readme 1.0", install.Read("app/readme.txt"));
+                    Assert.Equal("readme 2.0", install.Read("app/camera/update/readme.txt"));
+                    Assert.NotNull(install.Read("app/camera/update/updated.txt"));
+                }
             }
         }
     }
