@@ -10,7 +10,7 @@ namespace 软件更新.Tests
     public class JobTests
     {
         [Fact]
-        public void StartWithoutArgumentShowsTheMessageAndNoMore()
+        public void StartWithoutArgumentStopsAtTheMessage()
         {
             using (var install = new Install())
             using (var updater = install.Start(""))

@@ -14,8 +14,8 @@ app.MapPost("/HHM.aspx/PC_Version", async (HttpRequest request) =>
 {
     var posted = Version.Parse((await JsonDocument.ParseAsync(request.Body)).RootElement.GetProperty("version").GetString()!);
     var newest = Directory.GetDirectories(releases)
-        .Where(d => Version.TryParse(Path.GetFileName(d), out _))
-        .MaxBy(d => Version.Parse(Path.GetFileName(d)));
+        .Where(r => Version.TryParse(Path.GetFileName(r), out _))
+        .MaxBy(r => Version.Parse(Path.GetFileName(r)));
     var d = "";
     if (newest != null && Version.Parse(Path.GetFileName(newest)) > posted)
     {
