@@ -39,6 +39,11 @@ namespace 软件更新
             {
                 client.DownloadFileCompleted += (s, e) =>
                 {
+                    if (e.Error != null)
+                    {
+                        Post.SaveErr(e.Error.ToString());
+                        Environment.Exit(0);
+                    }
                     this.isDown = true;
                     completed();
                 };

@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.IO;
 using Xunit;
 
@@ -26,6 +27,20 @@ namespace 软件更新.Tests
                 install.Run("1.0 hide");
                 Assert.Contains("WebException", install.Read("app/camera/err.txt"));
                 Assert.Empty(Directory.GetFiles(install.Update));
+            }
+        }
+
+        [Fact]
+        public void FailedDownloadIsLoggedAndNotMarkedDone()
+        {
+            using (var install = new Install())
+            {
+                install.Serve();
+                // A file of the release that the server fails to send: a link to nothing.
+                Process.Start("ln", "-s missing \"" + Path.Combine(install.App, "../releases/2.0/lost.txt") + "\"").WaitForExit();
+                install.Run("1.0 hide");
+                Assert.Contains("WebException", install.Read("app/camera/err.txt"));
+                Assert.Null(install.Read("app/camera/update/updated.txt"));
             }
         }
 
