@@ -26,25 +26,24 @@ namespace 软件更新
             }
             try
             {
-                var b = File.Exists(updatePath);
-                var c = File.Exists(updatedPath);
+                var downloaded = File.Exists(updatedPath);
                 if (Args.Length >= 2 && Args[1] == "hide")
                 {
-                    if (c) Environment.Exit(0);
+                    if (downloaded) Environment.Exit(0);
                     var text = new Post().CheckVersion(Args[0]);
                     if (text == "") Environment.Exit(0);
-                    var file = XElement.Parse(text);
-                    var serverVersion = file.Element("version").Value;
-                    var f = file.Element("text").Value;
+                    var manifest = XElement.Parse(text);
+                    var serverVersion = manifest.Element("version").Value;
+                    var notes = manifest.Element("text").Value;
                     var files = new List<Down>();
-                    file.Elements("file")
+                    manifest.Elements("file")
                         .Select(t =>
                         {
                             files.Add(new Down(t.Attribute("name").Value, serverVersion, t.Attribute("dir").Value));
                             return "";
                         }).Count();
                     File.WriteAllText(updatePath, text);
-                    downFile(files, f);
+                    downFile(files, notes);
                     while (true)
                     {
                         if (cts.Token.IsCancellationRequested)
@@ -56,7 +55,7 @@ namespace 软件更新
                 }
                 else
                 {
-                    if (!c) Environment.Exit(0); //直接退出
+                    if (!downloaded) Environment.Exit(0); //直接退出
                     Application.SetUnhandledExceptionMode(UnhandledExceptionMode.CatchException); //设置UI线程未捕获异常设置
                     Application.ThreadException += Application_ThreadException;
                     AppDomain.CurrentDomain.UnhandledException += CurrentDomain_UnhandledException; //非UI线程未捕获异常设置
@@ -74,9 +73,9 @@ namespace 软件更新
 
         private static void downFile(List<Down> downs, string text)
         {
-            var temp = downs.FirstOrDefault(t => !t.isDown);
-            if (temp != null)
-                temp.DownFile(() => downFile(downs, text));
+            var next = downs.FirstOrDefault(t => !t.isDown);
+            if (next != null)
+                next.DownFile(() => downFile(downs, text));
             else
             {
                 File.WriteAllText(updatedPath, text);
