@@ -27,7 +27,7 @@ namespace 软件更新
             if (!full.StartsWith(root, StringComparison.OrdinalIgnoreCase) || full.Length <= root.Length)
                 throw new InvalidDataException("文件路径不在目录内: " + target);
         }
-        public string name { get { return String.Format("{0}/SoftWare/pc/{1}/{2}", Post.Url, _version, _name); } }
+        public string url { get { return String.Format("{0}/SoftWare/pc/{1}/{2}", Post.Url, _version, _name); } }
 
         public string dir { get { return _dir; } }
 
@@ -47,7 +47,7 @@ namespace 软件更新
                     this.isDown = true;
                     completed();
                 };
-                client.DownloadFileAsync(new Uri(name), String.Format("{0}/update/{1}", path, _name));
+                client.DownloadFileAsync(new Uri(url), String.Format("{0}/update/{1}", path, _name));
             }
 
         }
