@@ -49,7 +49,7 @@ namespace 软件更新
             this.start.Size = new System.Drawing.Size(106, 30);
             this.start.TabIndex = 0;
             this.start.TabStop = false;
-            this.start.Click += new System.EventHandler(this.check);
+            this.start.Click += new System.EventHandler(this.install);
             // 
             // cancel
             // 

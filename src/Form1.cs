@@ -35,7 +35,7 @@ namespace 软件更新
             Console.Write("colse");
         }
 
-        private void check(object sender, EventArgs e)
+        private void install(object sender, EventArgs e)
         {
             new Thread(() =>
             {
@@ -56,12 +56,12 @@ namespace 软件更新
                     invoke(() => label2.Width = (int)((double)i / (files.Length + 1) * w));
                     Console.WriteLine(label2.Width);
 
-                    var tmp = t.Item2;
-                    if (File.Exists(tmp))
+                    var target = t.Item2;
+                    if (File.Exists(target))
                     {
-                        File.Delete(tmp);
+                        File.Delete(target);
                     }
-                    File.Move(t.Item1, tmp);
+                    File.Move(t.Item1, target);
                     i += 1;
                     Thread.Sleep(100);
                 }
@@ -73,7 +73,7 @@ namespace 软件更新
                     label2.Width = w;
                     start.Image = 软件更新.Properties.Resources.complete;
                     start.Enabled = true;
-                    start.Click -= check;
+                    start.Click -= install;
                     start.Click += exit;
                 });
             }).Start();
