@@ -6,7 +6,7 @@ using Xunit;
 
 namespace 软件更新.Tests
 {
-    // One test a job of ../shared/PROJECT.md, each through the built updater as the main program starts it.
+    // One test for each thing the updater does, each through the built updater as the main program starts it.
     public class JobTests
     {
         [Fact]
